@@ -1281,6 +1281,7 @@ namespace DPTopologyApp
 
                         if (bNode != null)
                         {
+                            Nodes.Remove(bNode);
                             node.ChildSections = bNode.ChildSections;
                             Parentindex = (uint)bNode.bridgeNumber;
                             node.isLooped = bNode.isLooped;
@@ -1309,8 +1310,8 @@ namespace DPTopologyApp
             private CBridgeNode RemoveBridgeAt(ObservableCollection<CNode> root, uint index)
             {
                 // Only the first item at each level is examined. A matching bridge is removed by
-                // the caller one level up, so a match at the top level stays in the collection.
-                // Removing null when nothing was found has no effect.
+                // the caller one level up; GetDPTopology removes a match at the top level from
+                // Nodes. Removing null when nothing was found has no effect.
                 CBridgeNode node = null;
                 if (root == null)
                 {
