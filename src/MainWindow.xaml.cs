@@ -80,6 +80,9 @@ namespace DPTopologyApp
             [DllImport("kernel32.dll")]
             public static extern IntPtr SetEvent(IntPtr hEvent);
 
+            [DllImport("kernel32.dll")]
+            public static extern bool CloseHandle(IntPtr hObject);
+
             [DllImport("user32.dll")]
             private static extern bool SetWindowPlacement(IntPtr hWnd, [In] ref WindowProperties lpwndpl);
 
@@ -424,8 +427,8 @@ namespace DPTopologyApp
                         WindowCoordinates workRect = monitorinfo.rcWork;
                         WindowCoordinates monitorRect = monitorinfo.rcMonitor;
 
-                        mmi.ptMaxPosition.X = Math.Abs(workRect.Left - monitorRect.Left);
-                        mmi.ptMaxPosition.Y = Math.Abs(workRect.Top - monitorRect.Top);
+                        workAreaLeft = Math.Abs(workRect.Left - monitorRect.Left);
+                        workAreaTop = Math.Abs(workRect.Top - monitorRect.Top);
                         workAreaWidth = Math.Abs(workRect.Right - workRect.Left);
                         workAreaHeight = Math.Abs(workRect.Bottom - workRect.Top);
                         maxWidth = workRect.Width;
@@ -768,7 +771,7 @@ namespace DPTopologyApp
             {
                 // Resets the builder state, then assigns the instance. The checks below read
                 // totalPorts and selectedPort after that assignment; a port count of 0 shuts the
-                // application down.
+                // application down and leaves the rest undone.
                 m_gfxFunc.m_builder.activeDisplays = new List<CDisplayNode>();
                 m_gfxFunc.m_builder.topologyList.totalPorts = 0;
                 m_gfxFunc.m_builder.topologyList.selectedPort = 0;
@@ -778,14 +781,16 @@ namespace DPTopologyApp
                 if (m_gfxFunc.m_builder.topologyList.totalPorts == 0)
                 {
                     Application.Current.Shutdown();
+                    return;
                 }
 
-                // Checked is raised only when port1 changes to checked. If it is already checked,
-                // port_Checked does not run again.
+                // Checked is raised only when a port button changes to checked. If it is already
+                // checked, port_Checked does not run again.
                 if (m_gfxFunc.m_builder.topologyList.selectedPort == 0)
                 {
-                    //Default Checked
-                    port1.IsChecked = true;
+                    //Default Checked is port1; the user's port stays while the adapter still has it
+                    RadioButton[] ports = { port1, port2, port3, port4 };
+                    ports[(selectedPortIndex < m_gfxFunc.m_builder.topologyList.totalPorts) ? selectedPortIndex : 0].IsChecked = true;
                 }
             }
 
@@ -896,6 +901,7 @@ namespace DPTopologyApp
                 if (hEvent != IntPtr.Zero)
                 {
                     SetEvent(hEvent);
+                    CloseHandle(hEvent);
                 }
             }
 
@@ -905,6 +911,7 @@ namespace DPTopologyApp
                 if (m_gfxFunc.m_builder.topologyList.totalPorts == 0)
                 {
                     Application.Current.Shutdown();
+                    return;
                 }
                 // With a single port, that port is selected without user input.
                 if (1 == m_gfxFunc.m_builder.topologyList.totalPorts)
@@ -1067,7 +1074,8 @@ namespace DPTopologyApp
             /// </summary>
             public void UpdateDPTopologyStatus()
             {
-                // Init resets selectedPort to 0 and checks port1 before the topology is rebuilt.
+                // Init resets selectedPort to 0 and checks the selected port's button, or port1 if
+                // that port is gone, before the topology is rebuilt.
                 this.Init();
                 this.UpdateDPTopology();
             }
@@ -1206,6 +1214,7 @@ namespace DPTopologyApp
 
             private void dispatcherTimer_Tick(object sender, EventArgs e)
             {
+                ((DispatcherTimer)sender).Stop();
                 loopPopup.IsOpen = false;
             }
 
