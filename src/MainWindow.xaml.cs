@@ -9,9 +9,6 @@ namespace DPTopologyApp
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.ComponentModel;
-    using System.Linq;
-    using System.Resources;
-    using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
     using System.Threading;
     using System.Windows;
@@ -20,7 +17,6 @@ namespace DPTopologyApp
     using System.Windows.Controls.Primitives;
     using System.Windows.Input;
     using System.Windows.Interop;
-    using System.Windows.Markup;
     using System.Windows.Media;
     using System.Windows.Media.Imaging;
     using System.Windows.Threading;
@@ -30,7 +26,7 @@ namespace DPTopologyApp
         /// <summary>
         /// Interaction logic for MainWindow.xaml.
         /// </summary>
-        public partial class MainWindow : MetroStyledWindow, IComponentConnector, IStyleConnector
+        public partial class MainWindow : MetroStyledWindow
         {
             DispatcherTimer DPTopologyRefreshTimer = new DispatcherTimer();
             private ObservableCollection<CNode> _nodes = new ObservableCollection<CNode>();
