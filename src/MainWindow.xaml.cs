@@ -1108,8 +1108,8 @@ namespace DPTopologyApp
                 }
 
                 GetDPTopology();
-                // Apply is enabled only with exactly three active displays (MAXACTIVEDISPLAYS).
-                this.applyButton.IsEnabled = (3 == m_gfxFunc.m_builder.activeDisplays.Count);
+                // Apply is enabled only with exactly three active displays.
+                this.applyButton.IsEnabled = (MAXACTIVEDISPLAYS == m_gfxFunc.m_builder.activeDisplays.Count);
             }
 
             /// <summary>
@@ -1156,14 +1156,14 @@ namespace DPTopologyApp
             private void DisplayClicked(object sender)
             {
                 //Show Warning for more than Max(3) displays connected
-                if (3 < m_gfxFunc.m_builder.activeDisplays.Count)
+                if (MAXACTIVEDISPLAYS < m_gfxFunc.m_builder.activeDisplays.Count)
                 {
                     string warningMessage = Utils.LoadResource("WizardDPTopologyPortSelectionWarning");
                     GfxMessageBoxControl.ShowDialogMe(this, WindowStartupLocation.CenterScreen, warningMessage, gfxFunc.appName, GfxMessageBoxImage.Warning, GfxMessageBoxButton.Okay, new List<string> { Utils.LoadResource("OK") }, false, 0, string.Empty);
 
                     ((ToggleButton)sender).IsChecked = false;
                 }
-                else if (3 == m_gfxFunc.m_builder.activeDisplays.Count)
+                else if (MAXACTIVEDISPLAYS == m_gfxFunc.m_builder.activeDisplays.Count)
                 {
                     this.applyButton.IsEnabled = true;
                 }
@@ -1307,7 +1307,7 @@ namespace DPTopologyApp
                         getDisplayNamesButton.IsEnabled = false;
                 }
                 //To avoid Darken colors when disabled
-                sampleTreeView.IsEnabled = 3 < topology.leaves.Count;
+                sampleTreeView.IsEnabled = MAXACTIVEDISPLAYS < topology.leaves.Count;
                 sampleTreeView.Background = Brushes.White;
             }
 
