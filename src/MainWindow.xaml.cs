@@ -155,27 +155,27 @@ namespace DPTopologyApp
                 double _width = Application.Current.MainWindow.ActualWidth * dpiX;
                 double _height = Application.Current.MainWindow.ActualHeight * dpiY;
 
-                double minHeight = setMinWidthFromRegistry;
-                double minWidth = setMinHeightFromRegistry;
+                double minWidth = setMinWidthFromRegistry;
+                double minHeight = setMinHeightFromRegistry;
 
-                bool work;
+                bool landscapeArea;
 
                 // Finds the smallest working area across all screens, normalised so the long side
                 // is compared with one bound and the short side with the other. The configured
                 // minimums are the starting bounds.
                 foreach (Screen item in screens)
                 {
-                    work = item.WorkingArea.Width > item.WorkingArea.Height;
-                    int _monitorWidth = !work ? item.WorkingArea.Height : item.WorkingArea.Width;
-                    int _monitorHeight = !work ? item.WorkingArea.Width : item.WorkingArea.Height;
+                    landscapeArea = item.WorkingArea.Width > item.WorkingArea.Height;
+                    int _monitorWidth = !landscapeArea ? item.WorkingArea.Height : item.WorkingArea.Width;
+                    int _monitorHeight = !landscapeArea ? item.WorkingArea.Width : item.WorkingArea.Height;
 
-                    if (_monitorWidth < minHeight)
+                    if (_monitorWidth < minWidth)
                     {
-                        minHeight = _monitorWidth;
+                        minWidth = _monitorWidth;
                     }
-                    if (_monitorHeight < minWidth)
+                    if (_monitorHeight < minHeight)
                     {
-                        minWidth = _monitorHeight;
+                        minHeight = _monitorHeight;
                     }
                 }
 
@@ -192,13 +192,13 @@ namespace DPTopologyApp
                     _isLandscape = _width > _height;
                     if (_isLandscape)
                     {
-                        _minWidth = (_width < minHeight) ? _width : minHeight;
-                        _minHeight = (_height < minWidth) ? _height : minWidth;
+                        _minWidth = (_width < minWidth) ? _width : minWidth;
+                        _minHeight = (_height < minHeight) ? _height : minHeight;
                     }
                     else
                     {
-                        _minWidth = (_width < minWidth) ? _width : minWidth;
-                        _minHeight = (_height < minHeight) ? _height : minHeight;
+                        _minWidth = (_width < minHeight) ? _width : minHeight;
+                        _minHeight = (_height < minWidth) ? _height : minWidth;
                     }
 
                     double windowMaxWidth;
@@ -213,10 +213,10 @@ namespace DPTopologyApp
                     double windowMaxY;
                     double windowCenterX;
                     double windowCenterY;
-                    double dot;
+                    double maxArea;
                     double area;
                     int selectedIndex;
-                    double ltop, rtop, lbottom, rbottom;
+                    double intersectRight, intersectLeft, intersectBottom, intersectTop;
 
                     windowMinX = Application.Current.MainWindow.Left * dpiX;
                     windowMaxX = windowMinX + windowMaxWidth;
@@ -225,7 +225,7 @@ namespace DPTopologyApp
                     windowCenterX = windowMinX + ((windowMaxX - windowMinX) / 2);
                     windowCenterY = windowMinY + ((windowMaxY - windowMinY) / 2);
 
-                    dot = 0;
+                    maxArea = 0;
                     selectedIndex = 0;
 
                     // Corners are tried in order: top-left, top-right, bottom-left, bottom-right.
@@ -242,20 +242,20 @@ namespace DPTopologyApp
                         int _rClientBottom = screens[i].WorkingArea.Bottom;
                         int _rClientTop = screens[i].WorkingArea.Top;
 
-                        ltop = (windowMaxX < _rClientRight) ? windowMaxX : _rClientRight;
-                        lbottom = (windowMaxY < _rClientBottom) ? windowMaxY : _rClientBottom;
-                        rtop = (windowMinX > _rClientLeft) ? windowMinX : _rClientLeft;
-                        rbottom = (windowMinY > _rClientTop) ? windowMinY : _rClientTop;
+                        intersectRight = (windowMaxX < _rClientRight) ? windowMaxX : _rClientRight;
+                        intersectBottom = (windowMaxY < _rClientBottom) ? windowMaxY : _rClientBottom;
+                        intersectLeft = (windowMinX > _rClientLeft) ? windowMinX : _rClientLeft;
+                        intersectTop = (windowMinY > _rClientTop) ? windowMinY : _rClientTop;
 
                         //check for corners points inside any of the monitor ,
                         //if yes, calculate intersection area & selet index
                         if (windowMinX >= _rClientLeft && windowMinX <= _rClientRight && windowMinY >= _rClientTop && windowMinY <= _rClientBottom)
                         {
                             isIntersect = true;
-                            area = (ltop - windowMinX) * (lbottom - windowMinY);
-                            if (area > dot)
+                            area = (intersectRight - windowMinX) * (intersectBottom - windowMinY);
+                            if (area > maxArea)
                             {
-                                dot = area;
+                                maxArea = area;
                                 selectedIndex = i;
                             }
                         }
@@ -265,10 +265,10 @@ namespace DPTopologyApp
                             if (windowMaxX >= _rClientLeft && windowMaxX <= _rClientRight && windowMinY >= _rClientTop && windowMinY <= _rClientBottom)
                             {
                                 isIntersect = true;
-                                area = (windowMaxX - rtop) * (lbottom - windowMinY);
-                                if (area > dot)
+                                area = (windowMaxX - intersectLeft) * (intersectBottom - windowMinY);
+                                if (area > maxArea)
                                 {
-                                    dot = area;
+                                    maxArea = area;
                                     selectedIndex = i;
                                 }
                             }
@@ -279,10 +279,10 @@ namespace DPTopologyApp
                             if (windowMinX >= _rClientLeft && windowMinX <= _rClientRight && windowMaxY >= _rClientTop && windowMaxY <= _rClientBottom)
                             {
                                 isIntersect = true;
-                                area = (ltop - windowMinX) * (windowMaxY - rbottom);
-                                if (area > dot)
+                                area = (intersectRight - windowMinX) * (windowMaxY - intersectTop);
+                                if (area > maxArea)
                                 {
-                                    dot = area;
+                                    maxArea = area;
                                     selectedIndex = i;
                                 }
                             }
@@ -292,10 +292,10 @@ namespace DPTopologyApp
                             if (windowMaxX >= _rClientLeft && windowMaxX <= _rClientRight && windowMaxY >= _rClientTop && windowMaxY <= _rClientBottom)
                             {
                                 isIntersect = true;
-                                area = (windowMaxX - rtop) * (windowMaxY - rbottom);
-                                if (area > dot)
+                                area = (windowMaxX - intersectLeft) * (windowMaxY - intersectTop);
+                                if (area > maxArea)
                                 {
-                                    dot = area;
+                                    maxArea = area;
                                     selectedIndex = i;
                                 }
                             }
@@ -311,11 +311,11 @@ namespace DPTopologyApp
                                 (windowMaxX >= _rClientLeft && windowMaxX <= _rClientRight && windowCenterY >= _rClientTop && windowCenterY <= _rClientBottom) ||
                                 (windowCenterX >= _rClientLeft && windowCenterX <= _rClientRight && windowCenterY >= _rClientTop && windowCenterY <= _rClientBottom)))
                             {
-                                area = (ltop - rtop) * (lbottom - rbottom);
+                                area = (intersectRight - intersectLeft) * (intersectBottom - intersectTop);
 
-                                if (area > dot)
+                                if (area > maxArea)
                                 {
-                                    dot = area;
+                                    maxArea = area;
                                     selectedIndex = i;
                                 }
                             }
@@ -363,13 +363,13 @@ namespace DPTopologyApp
                 const int DefaultToNearest = 2;
                 MINMAXINFO mmi = (MINMAXINFO)Marshal.PtrToStructure(lParam, typeof(MINMAXINFO));
                 Screen screen = GetScreen();
-                List<MonitorInfo> moniorInfolist = GetAllMonitors();
+                List<MonitorInfo> monitorInfoList = GetAllMonitors();
                 // Getting poniter to monitor
                 int selectedIndex = -1;
-                for (int i = 0; i < moniorInfolist.Count; i++)
+                for (int i = 0; i < monitorInfoList.Count; i++)
                 {
-                    if (moniorInfolist[i].monitor.left == screen.Bounds.Left && moniorInfolist[i].monitor.right == screen.Bounds.Right &&
-                        moniorInfolist[i].monitor.top == screen.Bounds.Top && moniorInfolist[i].monitor.bottom == screen.Bounds.Bottom)
+                    if (monitorInfoList[i].monitor.left == screen.Bounds.Left && monitorInfoList[i].monitor.right == screen.Bounds.Right &&
+                        monitorInfoList[i].monitor.top == screen.Bounds.Top && monitorInfoList[i].monitor.bottom == screen.Bounds.Bottom)
                     {
                         selectedIndex = (int)i;
                         break;
@@ -385,7 +385,7 @@ namespace DPTopologyApp
 
                 if (-1 != selectedIndex)
                 {
-                    MonitorInfoRect workRect = moniorInfolist[selectedIndex].work;
+                    MonitorInfoRect workRect = monitorInfoList[selectedIndex].work;
 
                     // Getting poniter to monitor
                     IntPtr hmonitor = MonitorFromWindow(hwnd, DefaultToNearest);
@@ -1274,7 +1274,7 @@ namespace DPTopologyApp
                     node.DisplayImageType = GetImageSource("Digital Flat Panel.png");
                     node.RADAddress = new byte[topology.leaves[i].rad.ucAddress.Length];
                     topology.leaves[i].rad.ucAddress.CopyTo(node.RADAddress, 0);
-                    uint Parentindex = topology.leaves[i].parentIndex;
+                    uint parentIndex = topology.leaves[i].parentIndex;
 
                     // A leaf with an internal bridge takes that bridge's place. It inherits the
                     // bridge's children, its parent and its loop flag, and the bridge itself is
@@ -1282,19 +1282,19 @@ namespace DPTopologyApp
                     if (node.bInternalBridge)
                     {
                         //Remove internal bridge from last position
-                        CBridgeNode bNode = RemoveBridgeAt(Nodes, Parentindex);
+                        CBridgeNode bNode = RemoveBridgeAt(Nodes, parentIndex);
 
                         if (bNode != null)
                         {
                             Nodes.Remove(bNode);
                             node.ChildSections = bNode.ChildSections;
-                            Parentindex = (uint)bNode.bridgeNumber;
+                            parentIndex = (uint)bNode.bridgeNumber;
                             node.isLooped = bNode.isLooped;
                         }
                     }
 
                     //Insert leaf to tree view
-                    AddNode(Nodes, node, Parentindex);
+                    AddNode(Nodes, node, parentIndex);
                 }
                 //Activate GetDisplayName Button
                 if (topology.leaves.Count != 0)
