@@ -432,7 +432,7 @@ namespace DPTopologyApp
                     }
                 }
 
-                SetMinMaxSize(ref mmi, hwnd, workAreaLeft, workAreaTop, workAreaWidth, workAreaHeight, maxWidth, maxHeight);
+                SetMinMaxSize(ref mmi, hwnd, workAreaLeft, workAreaTop, maxWidth, maxHeight, workAreaWidth, workAreaHeight);
 
                 // Copies the edited struct back into the caller's buffer. Changes made only to the
                 // local mmi would have no effect on Windows.
