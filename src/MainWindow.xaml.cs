@@ -371,7 +371,7 @@ namespace DPTopologyApp
                     if (monitorInfoList[i].monitor.left == screen.Bounds.Left && monitorInfoList[i].monitor.right == screen.Bounds.Right &&
                         monitorInfoList[i].monitor.top == screen.Bounds.Top && monitorInfoList[i].monitor.bottom == screen.Bounds.Bottom)
                     {
-                        selectedIndex = (int)i;
+                        selectedIndex = i;
                         break;
                     }
                 }
@@ -489,7 +489,7 @@ namespace DPTopologyApp
                 mmi.ptMaxTrackSize.Y = mmi.ptMaxSize.Y;
 
                 //This variable is used to test for Landscape
-                IsLandscape = (mmi.ptMaxSize.Y < mmi.ptMaxSize.X) ? true : false;
+                IsLandscape = mmi.ptMaxSize.Y < mmi.ptMaxSize.X;
                 if (IsLandscape)
                 {
                     LandscapeUI();
@@ -520,7 +520,7 @@ namespace DPTopologyApp
                         source.AddHook(new HwndSourceHook(WindowProc));
                     }
 
-                    GfxWindowProperties gwp = DPTopologyApp.Properties.Settings.Default.WindowPlacement;
+                    GfxWindowProperties gwp = Properties.Settings.Default.WindowPlacement;
                     WindowProperties wp = GetWPFrom(gwp);
 
                     // SetWindowPlacement needs length set to the struct size; flags are cleared.
@@ -529,8 +529,7 @@ namespace DPTopologyApp
                     // A window that was saved minimised reopens in the normal state.
                     wp.showCmd = (wp.showCmd == SwShowminimized) ? SwShownormal : wp.showCmd;
 
-                    IntPtr hwnd = new WindowInteropHelper(this).Handle;
-                    SetWindowPlacement(hwnd, ref wp);
+                    SetWindowPlacement(intHandle, ref wp);
                 }
                 catch (Exception)
                 {
@@ -580,7 +579,7 @@ namespace DPTopologyApp
             private WindowProperties GetWPFrom(GfxWindowProperties gwp)
             {
                 System.Drawing.Rectangle rect = GetScreen().WorkingArea;
-                IsLandscape = (rect.Height <= rect.Width) ? true : false;
+                IsLandscape = rect.Height <= rect.Width;
 
                 WindowProperties wp = new WindowProperties()
                 {
@@ -623,8 +622,8 @@ namespace DPTopologyApp
                     IntPtr hwnd = new WindowInteropHelper(this).Handle;
                     GetWindowPlacement(hwnd, out wp);
 
-                    DPTopologyApp.Properties.Settings.Default.WindowPlacement = GetGWPFrom(wp);
-                    DPTopologyApp.Properties.Settings.Default.Save();
+                    Properties.Settings.Default.WindowPlacement = GetGWPFrom(wp);
+                    Properties.Settings.Default.Save();
                 }
             }
 
@@ -660,8 +659,8 @@ namespace DPTopologyApp
                 //Check for RTL Language
                 if (Thread.CurrentThread.CurrentUICulture.Name == "ar-SA" || Thread.CurrentThread.CurrentUICulture.Name == "he-IL")
                 {
-                    this.FlowDirection = System.Windows.FlowDirection.RightToLeft;
-                    this.contentGrid.FlowDirection = System.Windows.FlowDirection.RightToLeft;
+                    this.FlowDirection = FlowDirection.RightToLeft;
+                    this.contentGrid.FlowDirection = FlowDirection.RightToLeft;
                 }
 
                 ZoomMinimum = 50;
@@ -842,8 +841,7 @@ namespace DPTopologyApp
                 bi.UriSource = new Uri(fullPath);
                 bi.EndInit();
 
-                ImageSource img = bi;
-                return img;
+                return bi;
             }
 
             //Handle disable of zoom button based on the zoomedUI height and width
@@ -862,8 +860,7 @@ namespace DPTopologyApp
             //All DP Topology outgoing messages will be forwarded to the service layer
             private void CreateDelegates()
             {
-                DPTopologies.StateChangedDelegate del = new DPTopologies.StateChangedDelegate(this.StatesChanged);
-                m_gfxFunc.m_builder.topologyList.StatesChanged += del;
+                m_gfxFunc.m_builder.topologyList.StatesChanged += new DPTopologies.StateChangedDelegate(this.StatesChanged);
             }
 
             public void StatesChanged(object aService)
@@ -1246,7 +1243,7 @@ namespace DPTopologyApp
                         index = i,
                         bridgeNumber = (int)topology.branches[i].parentIndex,
                         RADLinkCount = topology.branches[i].rad.ucTotalLinkCount,
-                        isLooped = (topology.branches[i].bLooped) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed,
+                        isLooped = (topology.branches[i].bLooped) ? Visibility.Visible : Visibility.Collapsed,
                     };
 
                     // The address is copied so the node does not share its array with the topology
@@ -1388,8 +1385,7 @@ namespace DPTopologyApp
                     m_gfxFunc.m_builder.topologyList.IsServiceReq = (uint)EnumUICommunication.DPTOPOLOGY_GETDISPLAYNAME;
                     m_gfxFunc.m_builder.topologyList.GfxUIDPTopologyInstance = m_gfxFunc.m_builder.topologyList;
                     ((CDisplayNode)root).name = string.Copy(m_gfxFunc.m_builder.topologyList.topologyList[selectedPortIndex].leaves[((CDisplayNode)root).index].strName);
-                    progressBarDelegate _progressBarDelegate = new progressBarDelegate(updateProgressBar);
-                    this.Dispatcher.Invoke(DispatcherPriority.Background, _progressBarDelegate);
+                    this.Dispatcher.Invoke(DispatcherPriority.Background, new progressBarDelegate(updateProgressBar));
                 }
 
                 //Recursive Update
@@ -1460,7 +1456,7 @@ namespace DPTopologyApp
                     Grid.SetColumn(PortSelectionContent, 1);
                     Grid.SetRow(PortSelectionContent, 0);
                 }
-                this.tbDPTopologySelectionSubTitle.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+                this.tbDPTopologySelectionSubTitle.HorizontalAlignment = HorizontalAlignment.Left;
             }
 
             /// <summary>
@@ -1471,10 +1467,10 @@ namespace DPTopologyApp
             {
                 if (sender != null)
                 {
-                    GroupBox gb = (sender as GroupBox);
+                    GroupBox gb = sender as GroupBox;
                     if (gb != null)
                     {
-                        StackPanel panel = (gb.Content as StackPanel);
+                        StackPanel panel = gb.Content as StackPanel;
                         if (panel != null)
                         {
                             foreach (var item in panel.Children)
@@ -1484,7 +1480,7 @@ namespace DPTopologyApp
                                 if (item.GetType() == typeof(ToggleButton))
                                 {
                                     ToggleButton toggleBtn = (ToggleButton)item;
-                                    (toggleBtn).IsChecked = !(((ToggleButton)item).IsChecked);
+                                    toggleBtn.IsChecked = !toggleBtn.IsChecked;
                                     DisplayClicked(item);
                                 }
                             }
