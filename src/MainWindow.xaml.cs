@@ -179,150 +179,148 @@ namespace DPTopologyApp
                     }
                 }
 
+                bool _isLandscape;
+
+                double _minWidth;
+                double _minHeight;
+
+
+                // The tested rectangle starts at the window's top-left, but it is only as
+                // large as the window size capped by those bounds. A window larger than the
+                // bounds is therefore judged by its top-left part only.
+                _isLandscape = _width > _height;
+                if (_isLandscape)
                 {
-                    bool _isLandscape;
+                    _minWidth = (_width < minWidth) ? _width : minWidth;
+                    _minHeight = (_height < minHeight) ? _height : minHeight;
+                }
+                else
+                {
+                    _minWidth = (_width < minHeight) ? _width : minHeight;
+                    _minHeight = (_height < minWidth) ? _height : minWidth;
+                }
 
-                    double _minWidth;
-                    double _minHeight;
+                double windowMaxWidth;
+                double windowMaxHeight;
 
+                windowMaxWidth = (_isLandscape) ? _minWidth : _minHeight;
+                windowMaxHeight = (_isLandscape) ? _minHeight : _minWidth;
 
-                    // The tested rectangle starts at the window's top-left, but it is only as
-                    // large as the window size capped by those bounds. A window larger than the
-                    // bounds is therefore judged by its top-left part only.
-                    _isLandscape = _width > _height;
-                    if (_isLandscape)
+                double windowMinX;
+                double windowMinY;
+                double windowMaxX;
+                double windowMaxY;
+                double windowCenterX;
+                double windowCenterY;
+                double maxArea;
+                double area;
+                int selectedIndex;
+                double intersectRight, intersectLeft, intersectBottom, intersectTop;
+
+                windowMinX = Application.Current.MainWindow.Left * dpiX;
+                windowMaxX = windowMinX + windowMaxWidth;
+                windowMinY = Application.Current.MainWindow.Top * dpiY;
+                windowMaxY = windowMinY + windowMaxHeight;
+                windowCenterX = windowMinX + ((windowMaxX - windowMinX) / 2);
+                windowCenterY = windowMinY + ((windowMaxY - windowMinY) / 2);
+
+                maxArea = 0;
+                selectedIndex = 0;
+
+                // Corners are tried in order: top-left, top-right, bottom-left, bottom-right.
+                // The first corner found inside the screen decides the overlap area for that
+                // screen. Example: extent 800x600 at (1800,100) with screens 0..1920 and
+                // 1920..3840, both 1040 high. Screen 0 uses the top-left corner:
+                // (1920-1800)*(700-100)=72000. Screen 1 uses the top-right corner:
+                // (2600-1920)*(700-100)=408000. Screen 1 wins.
+                for (int i = 0; i < screens.Length; i++)
+                {
+                    bool isIntersect = false;
+                    int _rClientRight = screens[i].WorkingArea.Right;
+                    int _rClientLeft = screens[i].WorkingArea.Left;
+                    int _rClientBottom = screens[i].WorkingArea.Bottom;
+                    int _rClientTop = screens[i].WorkingArea.Top;
+
+                    intersectRight = (windowMaxX < _rClientRight) ? windowMaxX : _rClientRight;
+                    intersectBottom = (windowMaxY < _rClientBottom) ? windowMaxY : _rClientBottom;
+                    intersectLeft = (windowMinX > _rClientLeft) ? windowMinX : _rClientLeft;
+                    intersectTop = (windowMinY > _rClientTop) ? windowMinY : _rClientTop;
+
+                    //check for corners points inside any of the monitor ,
+                    //if yes, calculate intersection area & selet index
+                    if (windowMinX >= _rClientLeft && windowMinX <= _rClientRight && windowMinY >= _rClientTop && windowMinY <= _rClientBottom)
                     {
-                        _minWidth = (_width < minWidth) ? _width : minWidth;
-                        _minHeight = (_height < minHeight) ? _height : minHeight;
+                        isIntersect = true;
+                        area = (intersectRight - windowMinX) * (intersectBottom - windowMinY);
+                        if (area > maxArea)
+                        {
+                            maxArea = area;
+                            selectedIndex = i;
+                        }
                     }
-                    else
+
+                    if (!isIntersect)
                     {
-                        _minWidth = (_width < minHeight) ? _width : minHeight;
-                        _minHeight = (_height < minWidth) ? _height : minWidth;
-                    }
-
-                    double windowMaxWidth;
-                    double windowMaxHeight;
-
-                    windowMaxWidth = (_isLandscape) ? _minWidth : _minHeight;
-                    windowMaxHeight = (_isLandscape) ? _minHeight : _minWidth;
-
-                    double windowMinX;
-                    double windowMinY;
-                    double windowMaxX;
-                    double windowMaxY;
-                    double windowCenterX;
-                    double windowCenterY;
-                    double maxArea;
-                    double area;
-                    int selectedIndex;
-                    double intersectRight, intersectLeft, intersectBottom, intersectTop;
-
-                    windowMinX = Application.Current.MainWindow.Left * dpiX;
-                    windowMaxX = windowMinX + windowMaxWidth;
-                    windowMinY = Application.Current.MainWindow.Top * dpiY;
-                    windowMaxY = windowMinY + windowMaxHeight;
-                    windowCenterX = windowMinX + ((windowMaxX - windowMinX) / 2);
-                    windowCenterY = windowMinY + ((windowMaxY - windowMinY) / 2);
-
-                    maxArea = 0;
-                    selectedIndex = 0;
-
-                    // Corners are tried in order: top-left, top-right, bottom-left, bottom-right.
-                    // The first corner found inside the screen decides the overlap area for that
-                    // screen. Example: extent 800x600 at (1800,100) with screens 0..1920 and
-                    // 1920..3840, both 1040 high. Screen 0 uses the top-left corner:
-                    // (1920-1800)*(700-100)=72000. Screen 1 uses the top-right corner:
-                    // (2600-1920)*(700-100)=408000. Screen 1 wins.
-                    for (int i = 0; i < screens.Length; i++)
-                    {
-                        bool isIntersect = false;
-                        int _rClientRight = screens[i].WorkingArea.Right;
-                        int _rClientLeft = screens[i].WorkingArea.Left;
-                        int _rClientBottom = screens[i].WorkingArea.Bottom;
-                        int _rClientTop = screens[i].WorkingArea.Top;
-
-                        intersectRight = (windowMaxX < _rClientRight) ? windowMaxX : _rClientRight;
-                        intersectBottom = (windowMaxY < _rClientBottom) ? windowMaxY : _rClientBottom;
-                        intersectLeft = (windowMinX > _rClientLeft) ? windowMinX : _rClientLeft;
-                        intersectTop = (windowMinY > _rClientTop) ? windowMinY : _rClientTop;
-
-                        //check for corners points inside any of the monitor ,
-                        //if yes, calculate intersection area & selet index
-                        if (windowMinX >= _rClientLeft && windowMinX <= _rClientRight && windowMinY >= _rClientTop && windowMinY <= _rClientBottom)
+                        if (windowMaxX >= _rClientLeft && windowMaxX <= _rClientRight && windowMinY >= _rClientTop && windowMinY <= _rClientBottom)
                         {
                             isIntersect = true;
-                            area = (intersectRight - windowMinX) * (intersectBottom - windowMinY);
+                            area = (windowMaxX - intersectLeft) * (intersectBottom - windowMinY);
                             if (area > maxArea)
                             {
                                 maxArea = area;
                                 selectedIndex = i;
                             }
                         }
+                    }
 
-                        if (!isIntersect)
+                    if (!isIntersect)
+                    {
+                        if (windowMinX >= _rClientLeft && windowMinX <= _rClientRight && windowMaxY >= _rClientTop && windowMaxY <= _rClientBottom)
                         {
-                            if (windowMaxX >= _rClientLeft && windowMaxX <= _rClientRight && windowMinY >= _rClientTop && windowMinY <= _rClientBottom)
+                            isIntersect = true;
+                            area = (intersectRight - windowMinX) * (windowMaxY - intersectTop);
+                            if (area > maxArea)
                             {
-                                isIntersect = true;
-                                area = (windowMaxX - intersectLeft) * (intersectBottom - windowMinY);
-                                if (area > maxArea)
-                                {
-                                    maxArea = area;
-                                    selectedIndex = i;
-                                }
-                            }
-                        }
-
-                        if (!isIntersect)
-                        {
-                            if (windowMinX >= _rClientLeft && windowMinX <= _rClientRight && windowMaxY >= _rClientTop && windowMaxY <= _rClientBottom)
-                            {
-                                isIntersect = true;
-                                area = (intersectRight - windowMinX) * (windowMaxY - intersectTop);
-                                if (area > maxArea)
-                                {
-                                    maxArea = area;
-                                    selectedIndex = i;
-                                }
-                            }
-                        }
-                        if (!isIntersect)
-                        {
-                            if (windowMaxX >= _rClientLeft && windowMaxX <= _rClientRight && windowMaxY >= _rClientTop && windowMaxY <= _rClientBottom)
-                            {
-                                isIntersect = true;
-                                area = (windowMaxX - intersectLeft) * (windowMaxY - intersectTop);
-                                if (area > maxArea)
-                                {
-                                    maxArea = area;
-                                    selectedIndex = i;
-                                }
-                            }
-                        }
-
-                        //check for center points inside any of the monitor ,
-                        //if yes, calculate intersection area & selet index
-                        if (!isIntersect)
-                        {
-                            if (((windowCenterX >= _rClientLeft && windowCenterX <= _rClientRight && windowMinY >= _rClientTop && windowMinY <= _rClientBottom) ||
-                                (windowCenterX >= _rClientLeft && windowCenterX <= _rClientRight && windowMaxY >= _rClientTop && windowMaxY <= _rClientBottom)) ||
-                                ((windowMinX >= _rClientLeft && windowMinX <= _rClientRight && windowCenterY >= _rClientTop && windowCenterY <= _rClientBottom) ||
-                                (windowMaxX >= _rClientLeft && windowMaxX <= _rClientRight && windowCenterY >= _rClientTop && windowCenterY <= _rClientBottom) ||
-                                (windowCenterX >= _rClientLeft && windowCenterX <= _rClientRight && windowCenterY >= _rClientTop && windowCenterY <= _rClientBottom)))
-                            {
-                                area = (intersectRight - intersectLeft) * (intersectBottom - intersectTop);
-
-                                if (area > maxArea)
-                                {
-                                    maxArea = area;
-                                    selectedIndex = i;
-                                }
+                                maxArea = area;
+                                selectedIndex = i;
                             }
                         }
                     }
-                    return screens[selectedIndex];
+                    if (!isIntersect)
+                    {
+                        if (windowMaxX >= _rClientLeft && windowMaxX <= _rClientRight && windowMaxY >= _rClientTop && windowMaxY <= _rClientBottom)
+                        {
+                            isIntersect = true;
+                            area = (windowMaxX - intersectLeft) * (windowMaxY - intersectTop);
+                            if (area > maxArea)
+                            {
+                                maxArea = area;
+                                selectedIndex = i;
+                            }
+                        }
+                    }
+
+                    //check for center points inside any of the monitor ,
+                    //if yes, calculate intersection area & selet index
+                    if (!isIntersect)
+                    {
+                        if (((windowCenterX >= _rClientLeft && windowCenterX <= _rClientRight && windowMinY >= _rClientTop && windowMinY <= _rClientBottom) ||
+                            (windowCenterX >= _rClientLeft && windowCenterX <= _rClientRight && windowMaxY >= _rClientTop && windowMaxY <= _rClientBottom)) ||
+                            ((windowMinX >= _rClientLeft && windowMinX <= _rClientRight && windowCenterY >= _rClientTop && windowCenterY <= _rClientBottom) ||
+                            (windowMaxX >= _rClientLeft && windowMaxX <= _rClientRight && windowCenterY >= _rClientTop && windowCenterY <= _rClientBottom) ||
+                            (windowCenterX >= _rClientLeft && windowCenterX <= _rClientRight && windowCenterY >= _rClientTop && windowCenterY <= _rClientBottom)))
+                        {
+                            area = (intersectRight - intersectLeft) * (intersectBottom - intersectTop);
+
+                            if (area > maxArea)
+                            {
+                                maxArea = area;
+                                selectedIndex = i;
+                            }
+                        }
+                    }
                 }
+                return screens[selectedIndex];
             }
 
             #region Window Internal Helper Methods
